@@ -4,6 +4,7 @@ namespace BelneVel.KRCListMonitor
   using System.Xml;
   using BelneVel.KRCModel.Robot;
   using BelneVel.KRCModel;
+  using BelneVel.KLMInterfaces;
   using System.Globalization;
 
 

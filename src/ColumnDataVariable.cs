@@ -6,6 +6,7 @@ namespace BelneVel.KRCListMonitor
   using BelneVel.KRCModel.Robot;
   using BelneVel.KRCModel.Robot.Variables;
   using BelneVel.KRCModel;
+  using BelneVel.KLMInterfaces;
   using BelneVel.KRLDom;
   using System.Globalization;
 

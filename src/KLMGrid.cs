@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using System.Collections;
 using System.Globalization;
-using PlugInBase;
+using BelneVel.KLMInterfaces;
 using System.Windows.Forms;
 using System.Drawing;
 

@@ -1,0 +1,28 @@
+// Stand-in for the robot controller's HMI, not the real one: starts the list monitor plug-in with
+// a configuration file and, optionally, the tab to open.
+using System;
+using System.IO;
+using System.Windows.Forms;
+
+namespace BelneVel.Start
+{
+    internal static class Program
+    {
+        [STAThread]
+        private static int Main(string[] args)
+        {
+            if (args.Length == 0 || args.Length > 2)
+            {
+                Console.Error.WriteLine("usage: KRCListMonitorStart.exe configuration.xml [tab]");
+                return 2;
+            }
+            object[] parameter = (object[])args.Clone();
+            parameter[0] = Path.GetFullPath(args[0]);
+            HmiForm form = new HmiForm(HmiForm.CreateModel(args[0]), parameter);
+            // Paths in the configuration, such as its icons, are taken from its folder.
+            Directory.SetCurrentDirectory(Path.GetDirectoryName(Path.GetFullPath(args[0])));
+            Application.Run(form);
+            return 0;
+        }
+    }
+}
