@@ -309,7 +309,7 @@ namespace BelneVel.KRCListMonitor
 		base.OnKeyDown (e);
 	}
 	/// <summary>
-	/// Beginning an edit advances to the next entry in valueTable and ends the edit at once. With
+	/// Beginning an edit advances to the next value of its column and ends the edit at once. With
 	/// ["ON","OFF"], "OFF" gives index 1, then 2, which equals Count and wraps to 0, giving "ON".
 	/// An unknown value gives -1 + 1 = 0, so the first entry is used.
 	/// </summary>
@@ -318,10 +318,11 @@ namespace BelneVel.KRCListMonitor
 		base.OnBeginEdit ();
 		GridStyleInfo styleInfo = StyleInfo;
 		string curVal = StyleInfo.CellValue.ToString().ToUpper().Trim();
-		int curIndex = ((LandaliaGridControl)Grid).valueTable.IndexOf(curVal);
+		ArrayList values = ((LandaliaGridControl)Grid).ColumnValues(ColIndex);
+		int curIndex = values.IndexOf(curVal);
 		curIndex++;
-		if (curIndex == ((LandaliaGridControl)Grid).valueTable.Count) curIndex = 0;
-		string newVal = (string)((LandaliaGridControl)Grid).valueTable[curIndex];
+		if (curIndex == values.Count) curIndex = 0;
+		string newVal = (string)values[curIndex];
 		styleInfo.CellValue = newVal;
 		Grid.Model.SetCellInfo(RowIndex, ColIndex, styleInfo, (Syncfusion.Styles.StyleModifyType)5);
 		CurrentCell.EndEdit();
@@ -569,13 +570,14 @@ namespace BelneVel.KRCListMonitor
 	{
 		base.OnBeginEdit ();
 		GridStyleInfo styleInfo = StyleInfo;
-		// Toggling cycles through the shared valueTable in the same way as the image cell,
-		// wrapping from the last entry to the first.
+		// Toggling cycles through the values of the cell's column in the same way as the image
+		// cell, wrapping from the last entry to the first.
 		string curVal = StyleInfo.CellValue.ToString().ToUpper().Trim();
-		int curIndex = ((LandaliaGridControl)Grid).valueTable.IndexOf(curVal);
+		ArrayList values = ((LandaliaGridControl)Grid).ColumnValues(ColIndex);
+		int curIndex = values.IndexOf(curVal);
 		curIndex++;
-		if (curIndex == ((LandaliaGridControl)Grid).valueTable.Count) curIndex = 0;
-		string newVal = (string)((LandaliaGridControl)Grid).valueTable[curIndex];
+		if (curIndex == values.Count) curIndex = 0;
+		string newVal = (string)values[curIndex];
 		styleInfo.CellValue = newVal;
 		Grid.Model.SetCellInfo(RowIndex, ColIndex, styleInfo, (Syncfusion.Styles.StyleModifyType)5);
 		CurrentCell.EndEdit();

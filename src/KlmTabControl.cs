@@ -216,17 +216,18 @@ namespace BelneVel.KRCListMonitor
 
         internal void AddTabPages()
         {
-            ((KlmTabPage)TabPages[0]).ReadXml(XmlConfig.Instance.MainNode.ChildNodes[0]);
+            System.Xml.XmlNodeList tabNodes = XmlConfig.Instance.MainNode.SelectNodes("Tab");
+            ((KlmTabPage)TabPages[0]).ReadXml(tabNodes[0]);
             ((KlmTabPage)TabPages[0]).Grid.ResetCellModels();
             ((KlmTabPage)TabPages[0]).AddColumns();
             ((KlmTabPage)TabPages[0]).Grid.ResizeToFitLastColumn();
 
-            // One page is built per child of the main node, starting at index 1 because child 0
+            // One page is built per Tab node of the main node, starting at index 1 because node 0
             // filled the first page.
-            for (int i = 1; i < XmlConfig.Instance.MainNode.ChildNodes.Count; i++)
+            for (int i = 1; i < tabNodes.Count; i++)
             {
                 KlmTabPage page = new KlmTabPage();
-                page.ReadXml(XmlConfig.Instance.MainNode.ChildNodes[i]);
+                page.ReadXml(tabNodes[i]);
                 page.AddColumns();
                 page.Grid.ResizeToFitLastColumn();
                 TabPages.Add(page);

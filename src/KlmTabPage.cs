@@ -539,11 +539,10 @@ namespace BelneVel.KRCListMonitor
             else
                 skbNormal.SetButton(1, string.Empty, 0, string.Empty, KRCListMonitor.thisName);
 
-            // Editable columns take keys 5 down to 2 from the last column backwards, and key 6 is
-            // then overwritten by Close, so the first editable column can lose its key and a fifth
-            // would get key 1.
+            // Editable columns take keys 5 down to 2 from the last column backwards; editable
+            // columns beyond the fourth get no key.
             short softButtonIndex = 5;
-            for (int i = colAppearance.Length - 1; i >= 0; i--)
+            for (int i = colAppearance.Length - 1; i >= 0 && softButtonIndex >= 2; i--)
             {
                 if (Columns[i].IsEditable)
                 {

@@ -20,10 +20,10 @@ namespace BelneVel.KRCListMonitor
         /// </summary>
         internal Hashtable    imageTable  = new Hashtable();
         /// <summary>
-        /// Holds upper-cased values in insertion order for every column together. The image and
-        /// toggle renderers cycle through this one list.
+        /// Holds per grid column the upper-cased values in insertion order. The image and toggle
+        /// renderers cycle through the list of the cell's column.
         /// </summary>
-        internal ArrayList   valueTable   = new ArrayList();
+        internal Hashtable   valueTable   = new Hashtable();
         /// <summary>
         /// Editing, value changes and deletes are refused unless this is set. It is set only on the
         /// Enter path and cleared when editing completes.
@@ -309,7 +309,7 @@ namespace BelneVel.KRCListMonitor
 
 			// Hashtable.Add throws when the same column and value pair is added twice.
 			imageTable.Add(key, image);
-			valueTable.Add(val.ToUpper());
+			ColumnValues(gridCol).Add(val.ToUpper());
                 }
 
 		/// <summary>
@@ -320,7 +320,17 @@ namespace BelneVel.KRCListMonitor
 			string key = gridCol.ToString(System.Globalization.CultureInfo.InvariantCulture) + val.ToUpper();
 
 			imageTable.Add(key, alias);
-			valueTable.Add(val.ToUpper());
+			ColumnValues(gridCol).Add(val.ToUpper());
+                }
+
+		/// <summary>
+		/// The values of one grid column; a column without any gets an empty list.
+		/// </summary>
+		internal ArrayList ColumnValues(int gridCol)
+                {
+			if (!valueTable.ContainsKey(gridCol))
+				valueTable.Add(gridCol, new ArrayList());
+			return (ArrayList)valueTable[gridCol];
                 }
 
 

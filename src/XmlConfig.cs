@@ -157,10 +157,8 @@ namespace BelneVel.KRCListMonitor
             xmlDoc.Load(xmlTextReader);
             xmlTextReader.Close();
 
-            // ChildNodes[0] is the first node of the document, so an XML declaration or a leading
-            // comment would become the main node and leave every attribute lookup without its
-            // intended attributes.
-            mainNode = xmlDoc.ChildNodes[0];
+            // The document element, so an XML declaration or a leading comment is passed over.
+            mainNode = xmlDoc.DocumentElement;
         }
 
         private void ReadHeaderKey()
@@ -213,8 +211,7 @@ namespace BelneVel.KRCListMonitor
 
         private void ReadTabCount()
         {
-            // Only direct Tab children are counted, while the tab control builds a page from every
-            // child node, so other child nodes would make the two counts differ.
+            // Only direct Tab children are counted, as the tab control builds a page from each.
             tabCount = mainNode.SelectNodes("Tab").Count;
         }
         #endregion
