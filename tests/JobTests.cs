@@ -40,7 +40,8 @@ public class JobTests
             Assert.Equal(1, w.Tabs.SelectedIndex);
             Assert.Equal(new[] { "Tab +", "", "", "", "", "Out", "Close" }, w.SoftKeys);
             Assert.Equal("True", w.Cell(2, 1));
-            Assert.True(w.Grid.CurrentCell.HasCurrentCellAt(1, 1));
+            w.Press(Keys.Down);
+            Assert.True(w.Grid.CurrentCell.HasCurrentCellAt(2, 1));
         }
     }
 
@@ -129,12 +130,12 @@ public class JobTests
     public void IconAndToggleCellsStepToTheNextValueWhenEdited()
     {
         string tab = "<Tab UpperBound='2'>" +
-            "<Column Width='50' Type='Variable' ShowIcon='TRUE'><Variable Name='FLAG[]'/><ShowIcon Value='TRUE'>on.png</ShowIcon><ShowIcon Value='FALSE'>off.png</ShowIcon></Column>" +
+            "<Column Width='50' Type='Variable' ShowIcon='TRUE'><Variable Name='FLAG[]'/><ShowIcon Value='TRUE'>{folder}/on.png</ShowIcon><ShowIcon Value='FALSE'>{folder}/off.png</ShowIcon></Column>" +
             "<Column Width='50' Type='Variable' Toggle='TRUE'><Variable Name='$OUT[]'/><Toggle Value='TRUE'>On</Toggle><Toggle Value='FALSE'>Off</Toggle></Column></Tab>";
-        using (MonitorWindow w = new MonitorWindow(tab.Replace("on.png", Path.Combine(Path.GetTempPath(), "klm-on.png")).Replace("off.png", Path.Combine(Path.GetTempPath(), "klm-off.png")), "FLAG[] BOOL TRUE FALSE\n$OUT[] BIT 0 1"))
+        using (MonitorWindow w = new MonitorWindow(tab, "FLAG[] BOOL TRUE FALSE\n$OUT[] BIT 0 1"))
         {
-            new Bitmap(4, 4).Save(Path.Combine(Path.GetTempPath(), "klm-on.png"), ImageFormat.Png);
-            new Bitmap(4, 4).Save(Path.Combine(Path.GetTempPath(), "klm-off.png"), ImageFormat.Png);
+            new Bitmap(4, 4).Save(Path.Combine(w.Folder, "on.png"), ImageFormat.Png);
+            new Bitmap(4, 4).Save(Path.Combine(w.Folder, "off.png"), ImageFormat.Png);
             w.Open();
 
             w.Press(Keys.Return);
@@ -176,9 +177,9 @@ public class JobTests
             {
                 w.Open(w.ConfigFile, "Two");
 
-                w.SoftKey("Sim on/off");
+                w.SoftKey("Sim I/O");
                 Assert.Equal(true, w.Variable("$IOSIM_OPT"));
-                w.SoftKey("Sim on/off");
+                w.SoftKey("Sim I/O");
                 Assert.Equal(false, w.Variable("$IOSIM_OPT"));
             }
         }

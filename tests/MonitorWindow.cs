@@ -27,14 +27,17 @@ internal sealed class MonitorWindow : IDisposable
         Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
     }
 
+    /// <summary>
+    /// {folder} in the tabs stands for the test's folder.
+    /// </summary>
     public MonitorWindow(string tabs, string variables = "", string rootAttributes = "Name=\"Head\" Width=\"400\"")
     {
         Folder = Path.Combine(Path.GetTempPath(), "klm-" + Guid.NewGuid());
         Directory.CreateDirectory(Folder);
-        ConfigFile = Write("List.xml", "<?xml version=\"1.0\"?>\n<ListMonitor " + rootAttributes + ">" + tabs + "</ListMonitor>");
+        ConfigFile = Write("List.xml", "<?xml version=\"1.0\"?>\n<ListMonitor " + rootAttributes + ">" + tabs.Replace("{folder}", Folder) + "</ListMonitor>");
         Write("Variables.txt", variables);
         Write("Test.texts", "Module\tKey\ten\tde\nKRCListMonitor\tHead\tList\tListe\nKRCListMonitor\tOne\tFirst\tErste\nKRCListMonitor\tSpeed\tSpeed %\tTempo %\n");
-        Model = HmiForm.CreateModel(ConfigFile);
+        Model = HmiForm.CreateModel(Folder);
     }
 
     public string Folder { get; private set; }

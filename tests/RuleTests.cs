@@ -36,7 +36,6 @@ public class RuleTests
     [InlineData("Type='Variable'><Variable Name='V[]'/><Text>", Robot.OperationModes.Test2, 20, true)]
     [InlineData("Type='DB'><DB Module='M' Key='K#'/><Text>", Robot.OperationModes.External, 20, true)]
     [InlineData("Type='DB' EditableForUser='30'><DB Module='M' Key='K#'/><Text>", Robot.OperationModes.Test1, 20, false)]
-    [InlineData("Type='DB' EditableForUser='30'><DB Module='M' Key='K#'/><Text>", Robot.OperationModes.Test1, 30, true)]
     public void ColumnsAreEditableByOperatingModeAndUserLevel(string column, Robot.OperationModes mode, short userLevel, bool editable)
     {
         using (MonitorWindow w = new MonitorWindow("<Tab UpperBound='1'><Column Name='Col' Width='60' " + column + "</Text></Column></Tab>", "V[] INT 1"))

@@ -163,34 +163,28 @@ namespace Syncfusion.Windows.Forms.Grid
     }
 
     /// <summary>
-    /// A block of cells from Top, Left to Bottom, Right.
+    /// A block of cells; the stand-in keeps its rows, Top to Bottom.
     /// </summary>
     public class GridRangeInfo
     {
-        private GridRangeInfo(int top, int left, int bottom, int right)
+        private GridRangeInfo(int top, int bottom)
         {
             Top = top;
-            Left = left;
             Bottom = bottom;
-            Right = right;
         }
 
         internal int Top { get; private set; }
 
-        internal int Left { get; private set; }
-
         internal int Bottom { get; private set; }
-
-        internal int Right { get; private set; }
 
         public static GridRangeInfo Row(int row)
         {
-            return new GridRangeInfo(row, 0, row, int.MaxValue);
+            return new GridRangeInfo(row, row);
         }
 
         public static GridRangeInfo Cells(int top, int left, int bottom, int right)
         {
-            return new GridRangeInfo(top, left, bottom, right);
+            return new GridRangeInfo(top, bottom);
         }
     }
 

@@ -59,13 +59,12 @@ namespace BelneVel.Start
         public ListMonitor PlugIn { get; private set; }
 
         /// <summary>
-        /// Reads the example's variables and texts beside the configuration and the plug-in's texts
-        /// beside this program into a new model.
+        /// Reads the variables and texts of the configuration's folder and the plug-in's texts
+        /// beside this program into a new model, with the user level 20.
         /// </summary>
-        public static Model CreateModel(string configFile)
+        public static Model CreateModel(string folder)
         {
             Model model = new Model();
-            string folder = Path.GetDirectoryName(Path.GetFullPath(configFile));
             if (File.Exists(Path.Combine(folder, "Variables.txt")))
                 model.Robot.KRLVariables.Load(Path.Combine(folder, "Variables.txt"));
             foreach (string dir in new string[] { AppDomain.CurrentDomain.BaseDirectory, folder })
@@ -101,7 +100,8 @@ namespace BelneVel.Start
             base.OnLoad(e);
             PlugIn.Show(arguments);
             Text = PlugIn.Text;
-            ActiveControl = PlugIn;
+            // The HMI hands the keys to the plug-in it shows: its first visible tab stop.
+            PlugIn.SelectNextControl(null, true, true, true, false);
         }
 
         private static PlugInPlacementAttribute PlacementOf(Type plugInType)

@@ -1,5 +1,5 @@
 // Stand-in for the robot controller's HMI, not the real one: starts the list monitor plug-in with
-// a configuration file and, optionally, the tab to open.
+// a configuration file and, optionally, the tab to open; without them the plug-in gets none.
 using System;
 using System.IO;
 using System.Windows.Forms;
@@ -11,17 +11,19 @@ namespace BelneVel.Start
         [STAThread]
         private static int Main(string[] args)
         {
-            if (args.Length == 0 || args.Length > 2)
+            if (args.Length > 2)
             {
-                Console.Error.WriteLine("usage: KRCListMonitorStart.exe configuration.xml [tab]");
+                Console.Error.WriteLine("usage: KRCListMonitorStart.exe [configuration.xml [tab]]");
                 return 2;
             }
             object[] parameter = (object[])args.Clone();
-            parameter[0] = Path.GetFullPath(args[0]);
-            HmiForm form = new HmiForm(HmiForm.CreateModel(args[0]), parameter);
-            // Paths in the configuration, such as its icons, are taken from its folder.
-            Directory.SetCurrentDirectory(Path.GetDirectoryName(Path.GetFullPath(args[0])));
-            Application.Run(form);
+            if (args.Length > 0)
+            {
+                parameter[0] = Path.GetFullPath(args[0]);
+                // Paths in the configuration, such as its icons, are taken from its folder.
+                Directory.SetCurrentDirectory(Path.GetDirectoryName((string)parameter[0]));
+            }
+            Application.Run(new HmiForm(HmiForm.CreateModel(Environment.CurrentDirectory), parameter));
             return 0;
         }
     }
