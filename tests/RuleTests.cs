@@ -31,14 +31,14 @@ public class RuleTests
     }
 
     [Theory]
-    [InlineData("Type='Text'><Text>x", Robot.OperationModes.Test1, 20, false)]
-    [InlineData("Type='Variable'><Variable Name='V[]'/><Text>", Robot.OperationModes.Automatic, 20, false)]
-    [InlineData("Type='Variable'><Variable Name='V[]'/><Text>", Robot.OperationModes.Test2, 20, true)]
-    [InlineData("Type='DB'><DB Module='M' Key='K#'/><Text>", Robot.OperationModes.External, 20, true)]
-    [InlineData("Type='DB' EditableForUser='30'><DB Module='M' Key='K#'/><Text>", Robot.OperationModes.Test1, 20, false)]
+    [InlineData("Type='Text'><Text>x</Text>", Robot.OperationModes.Test1, 20, false)]
+    [InlineData("Type='Variable'><Variable Name='V[]'/>", Robot.OperationModes.Automatic, 20, false)]
+    [InlineData("Type='Variable'><Variable Name='V[]'/>", Robot.OperationModes.Test2, 20, true)]
+    [InlineData("Type='DB'><DB Module='M' Key='K#'/>", Robot.OperationModes.External, 20, true)]
+    [InlineData("Type='DB' EditableForUser='30'><DB Module='M' Key='K#'/>", Robot.OperationModes.Test1, 20, false)]
     public void ColumnsAreEditableByOperatingModeAndUserLevel(string column, Robot.OperationModes mode, short userLevel, bool editable)
     {
-        using (MonitorWindow w = new MonitorWindow("<Tab UpperBound='1'><Column Name='Col' Width='60' " + column + "</Text></Column></Tab>", "V[] INT 1"))
+        using (MonitorWindow w = new MonitorWindow("<Tab UpperBound='1'><Column Name='Col' Width='60' " + column + "</Column></Tab>", "V[] INT 1"))
         {
             w.Model.Robot.ModeOperation = mode;
             w.Model.UserMode = userLevel;
