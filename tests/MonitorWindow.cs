@@ -50,7 +50,7 @@ internal sealed class MonitorWindow : IDisposable
 
     public TabControl Tabs
     {
-        get { return Find<TabControl>(Form); }
+        get { return Find<TabControl>(Form, c => true); }
     }
 
     /// <summary>
@@ -58,12 +58,12 @@ internal sealed class MonitorWindow : IDisposable
     /// </summary>
     public GridControl Grid
     {
-        get { return Find<GridControl>(Tabs.SelectedTab); }
+        get { return Find<GridControl>(Tabs.SelectedTab, c => true); }
     }
 
     public TextBox Editor
     {
-        get { return Find<TextBox>(Grid); }
+        get { return Find<TextBox>(Grid, c => true); }
     }
 
     public string[] SoftKeys
@@ -117,7 +117,7 @@ internal sealed class MonitorWindow : IDisposable
 
     public void Press(Keys key)
     {
-        Control target = Focused(Form) ?? Grid;
+        Control target = Find<Control>(Form, c => c.Focused) ?? Grid;
         Message message = Message.Create(target.Handle, 0x100, (IntPtr)(int)key, IntPtr.Zero);
         if (!target.PreProcessMessage(ref message))
             typeof(Control).GetMethod("WndProc", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(target, new object[] { message });
@@ -163,26 +163,13 @@ internal sealed class MonitorWindow : IDisposable
         Directory.Delete(Folder, true);
     }
 
-    private static Control Focused(Control control)
+    private static T Find<T>(Control control, Func<T, bool> match) where T : Control
     {
-        if (control.Focused)
-            return control;
-        foreach (Control child in control.Controls)
-        {
-            Control focused = Focused(child);
-            if (focused != null)
-                return focused;
-        }
-        return null;
-    }
-
-    private static T Find<T>(Control control) where T : Control
-    {
-        if (control is T)
+        if (control is T && match((T)control))
             return (T)control;
         foreach (Control child in control.Controls)
         {
-            T found = Find<T>(child);
+            T found = Find(child, match);
             if (found != null)
                 return found;
         }

@@ -26,6 +26,14 @@ namespace BelneVel.KRCModel
         public string Key { get; private set; }
 
         public string Text { get; private set; }
+
+        /// <summary>
+        /// The entry as the host shows it: source, id and text.
+        /// </summary>
+        public override string ToString()
+        {
+            return Source + " " + Id + ": " + Text;
+        }
     }
 
     /// <summary>

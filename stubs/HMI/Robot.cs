@@ -74,6 +74,14 @@ namespace BelneVel.KRCModel.Robot.Variables
         internal bool IsArray;
         internal object[] Values;
         internal readonly List<VariableInfo> Infos = new List<VariableInfo>();
+
+        /// <summary>
+        /// The place in Values of a scalar (index 0) or of element index.
+        /// </summary>
+        internal static int Slot(int index)
+        {
+            return Math.Max(index, 1) - 1;
+        }
     }
 
     /// <summary>
@@ -148,7 +156,7 @@ namespace BelneVel.KRCModel.Robot.Variables
         {
             if (index < 0)
                 throw Error("WrongValue", name, value.ToString());
-            variable.Values[Math.Max(index, 1) - 1] = Convert(variable.Type, value, name);
+            variable.Values[Variable.Slot(index)] = Convert(variable.Type, value, name);
             foreach (VariableInfo info in variable.Infos.ToArray())
             {
                 if (info.Index == index || info.Index < 0)
@@ -221,7 +229,7 @@ namespace BelneVel.KRCModel.Robot.Variables
 
         public object RawValue
         {
-            get { return Index < 0 ? ADSValue.Value : variable.Values[Math.Max(Index, 1) - 1]; }
+            get { return Index < 0 ? ADSValue.Value : variable.Values[Variable.Slot(Index)]; }
             set { owner.Write(variable, Index, value, name); }
         }
 
@@ -233,7 +241,7 @@ namespace BelneVel.KRCModel.Robot.Variables
             get
             {
                 if (Index >= 0)
-                    return ToADSValue(variable.Values[Math.Max(Index, 1) - 1]);
+                    return ToADSValue(variable.Values[Variable.Slot(Index)]);
                 if (variable.Type == "BIT")
                     return new ADSValue(new BitArray(Array.ConvertAll(variable.Values, v => (bool)v)));
                 return new ADSValue(new ArrayList(Array.ConvertAll(variable.Values, ToADSValue)));

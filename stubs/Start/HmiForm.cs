@@ -35,8 +35,8 @@ namespace BelneVel.Start
             PlugIn.TextChanged += delegate { Text = PlugIn.Text; };
             PlugIn.PlugInClosed += delegate { BeginInvoke(new MethodInvoker(Close)); };
             model.Language.LanguageChanged += delegate { ShowSoftKeys(); };
-            model.Messages.Added += message => messageList.Items.Insert(0, message.Source + " " + message.Id + ": " + message.Text);
-            model.LogBook.Added += log => Console.WriteLine(log.Source + " " + log.Id + ": " + log.Text);
+            model.Messages.Added += message => messageList.Items.Insert(0, message);
+            model.LogBook.Added += log => Console.WriteLine(log);
 
             TableLayoutPanel keyRow = new TableLayoutPanel { Dock = DockStyle.Bottom, Height = 40, ColumnCount = softKeys.Length };
             for (int i = 0; i < softKeys.Length; i++)
