@@ -155,9 +155,9 @@ namespace BelneVel.KRCListMonitor
 		// Search characters are collected only when not editing.
 		if (!this.isEditActive)
 		{
-			if (IsCharacterOrDigit(e.KeyValue))
+			if (IsCharacterOrDigit((int)e.KeyCode))
 			{
-				SetNextDigit(e.KeyData);
+				SetNextDigit(e.KeyCode);
 				SetTheTimer();
 				e.Handled = true;
 			}	

@@ -212,6 +212,11 @@ namespace BelneVel.KRCListMonitor
             {
                page.OnNewLanguage();
             }
+
+            // The column soft keys carry the header texts, so the bar is rebuilt in the new
+            // language unless an edit keeps its OK/Cancel bar.
+            if (SelectedTab != null && !((KlmTabPage)SelectedTab).Grid.isEditActive)
+                ((KlmTabPage)SelectedTab).SetStandardSKBar();
         }
 
         internal void AddTabPages()

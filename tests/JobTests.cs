@@ -190,10 +190,11 @@ public class JobTests
     }
 
     [Fact]
-    public void TypedDigitsSelectTheRowThatStartsWithThemAfterAPause()
+    public void TypedLettersAndDigitsSelectTheRowThatStartsWithThemAfterAPause()
     {
-        using (MonitorWindow w = new MonitorWindow("<Tab LowerBound='8' UpperBound='12'><Column Width='60'><Text>#</Text></Column></Tab>").Open())
+        using (MonitorWindow w = new MonitorWindow("<Tab LowerBound='8' UpperBound='12'><Column Width='60'><Text>A#</Text></Column></Tab>").Open())
         {
+            w.Grid.OnCurrentCellKeyDown(new KeyEventArgs(Keys.A | Keys.Shift));
             w.Press(Keys.D1);
             w.Pump(300);
             w.Press(Keys.D1);
@@ -221,7 +222,7 @@ public class JobTests
     }
 
     [Fact]
-    public void LanguageChangeTranslatesTitleTabsAndHeaders()
+    public void LanguageChangeTranslatesTitleTabsAndColumnSoftKeys()
     {
         using (MonitorWindow w = new MonitorWindow(TwoTabs, Variables).Open())
         {
@@ -229,7 +230,14 @@ public class JobTests
 
             Assert.Equal("Liste (KRCListMonitor)", w.Form.Text);
             Assert.Equal("Erste", w.Tabs.TabPages[0].Text);
-            Assert.Equal("Tempo %", w.Cell(0, 2));
+
+            w.SoftKey("Tempo");
+            Assert.True(w.Editor.Visible);
+            Assert.True(w.Grid.CurrentCell.HasCurrentCellAt(1, 2));
+
+            w.Model.Language.Current = "en";
+            Assert.True(w.Editor.Visible);
+            Assert.Equal("OK", w.SoftKeys[5]);
         }
     }
 

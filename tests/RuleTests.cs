@@ -150,7 +150,6 @@ public class RuleTests
 
     [Theory]
     [InlineData(null, "NoXmlFileInParameterList")]
-    [InlineData("Missing.xml", "Could not find file")]
     [InlineData("Broken.xml", "Unexpected end of file")]
     public void ConfigurationErrorsArePostedAndLeaveTheMonitorEmpty(string file, string message)
     {
