@@ -215,8 +215,7 @@ namespace BelneVel.KRCListMonitor
 
             // The column soft keys carry the header texts, so the bar is rebuilt in the new
             // language unless an edit keeps its OK/Cancel bar.
-            if (SelectedTab != null && !((KlmTabPage)SelectedTab).Grid.isEditActive)
-                ((KlmTabPage)SelectedTab).SetStandardSKBar();
+            CheckEditablePropertyOfColumns();
         }
 
         internal void AddTabPages()
