@@ -170,7 +170,7 @@ namespace BelneVel.KRCListMonitor
         // Fehler: außerhalb der erlaubten Grenzen
         if (minVal > valDouble || maxVal < valDouble)
         {
-          MessageHelper.AddMessage("OutOfBoundary", minVal.ToString(CultureInfo.InvariantCulture), maxVal.ToString());
+          MessageHelper.AddMessage("OutOfBoundary", minVal.ToString(), maxVal.ToString());
           return false;
         }
 
@@ -206,7 +206,7 @@ namespace BelneVel.KRCListMonitor
         // Fehler: außerhalb der erlaubten Grenzen
         if (minVal > valInt || maxVal < valInt)
         {
-          MessageHelper.AddMessage("OutOfBoundary", minVal.ToString(CultureInfo.InvariantCulture), maxVal.ToString());
+          MessageHelper.AddMessage("OutOfBoundary", minVal.ToString(), maxVal.ToString());
           return false;
         }
 

@@ -631,8 +631,8 @@ namespace BelneVel.KRCListMonitor
 
             if (imagePath.ToUpper().IndexOf(".ICO") >= 0)
             {
-                Icon icon = new Icon(imagePath);
-                imageList.Images.Add(icon);
+                using (Icon icon = new Icon(imagePath))
+                    imageList.Images.Add(icon);
             }
             else
             {

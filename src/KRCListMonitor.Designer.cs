@@ -268,6 +268,7 @@ namespace BelneVel.KRCListMonitor
                 if (tabControl.TabPages.Count == 0)
                 {
                     base.OnCancel();
+                    return;
                 }
                 if (!tabControl.OnEscapeKeyPressed())
                 {

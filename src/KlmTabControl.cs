@@ -57,7 +57,8 @@ namespace BelneVel.KRCListMonitor
             if (SelectedIndex >= 0) // for management tab it is -1
                 CurrentConfig.Instance.LastTabIndex = SelectedIndex;
 
-            ((KlmTabPage)SelectedTab).SelectLastCurrentCell();
+            if (SelectedTab != null)
+                ((KlmTabPage)SelectedTab).SelectLastCurrentCell();
         }
 
         public void ClearTabPages()
@@ -69,7 +70,9 @@ namespace BelneVel.KRCListMonitor
             {
                 // Selecting page 0 first keeps the page being removed from being the selected one.
                 SelectedIndex = 0; //like this tabs can be deleted
-                TabPages.Remove(TabPages[1]); 
+                TabPage removed = TabPages[1];
+                TabPages.Remove(removed);
+                removed.Dispose();
             }
             noSetInfoStart = false;
 
@@ -112,7 +115,7 @@ namespace BelneVel.KRCListMonitor
             // Every page is stopped first so that only the visible page polls values.
             StopDataRefresh();
 
-            if(TabCount > 0)
+            if(SelectedTab != null)
                 ((KlmTabPage)SelectedTab).StartDataRefresh();
         }
 

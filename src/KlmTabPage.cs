@@ -571,11 +571,13 @@ namespace BelneVel.KRCListMonitor
             {
                 try
                 {
-                    RegistryKey rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\LANDALIA Roboter GmbH\\Version");
-                    // A missing key or a value that is not an integer counts as not OfficeLite.
-                    int value = (int)rKey.GetValue("OfficeLite");
+                    using (RegistryKey rKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey("Software\\LANDALIA Roboter GmbH\\Version"))
+                    {
+                        // A missing key or a value that is not an integer counts as not OfficeLite.
+                        int value = (int)rKey.GetValue("OfficeLite");
                     
-                    return (value == 1);                   
+                        return (value == 1);                   
+                    }
                 }
                 catch
                 {

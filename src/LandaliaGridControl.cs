@@ -143,6 +143,7 @@ namespace BelneVel.KRCListMonitor
 			gridStyleInfo1.Font.Unit = System.Drawing.GraphicsUnit.Point;
 			gridStyleInfo1.WrapText = true;
 			this.TableStyle = gridStyleInfo1;
+			((System.ComponentModel.ISupportInitialize)(this)).EndInit();
 
 		}
 		internal void SetCellModels()
@@ -279,7 +280,7 @@ namespace BelneVel.KRCListMonitor
                 /// </summary>
                 internal void ResizeToFitLastColumn()
                 {
-			int width = this.ClientSize.Width;
+			int width = this.ClientSize.Width - (Properties.RowHeaders ? ColWidths[0] : 0);
 			int colWidth = ColWidths.GetTotal(1, ColCount);
 			int lastColsWidths = ColWidths.GetTotal(1, ColCount-1);
 			if (colWidth != width)
@@ -296,8 +297,8 @@ namespace BelneVel.KRCListMonitor
 			// Any path containing ".ICO" in any case is loaded as an icon.
 			if (imagePath.ToUpper().IndexOf(".ICO") >= 0)
 			{
-				Icon icon = new Icon(imagePath);
-				image = icon.ToBitmap();
+				using (Icon icon = new Icon(imagePath))
+					image = icon.ToBitmap();
 			}
 			else
 			{

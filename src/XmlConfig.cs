@@ -153,9 +153,10 @@ namespace BelneVel.KRCListMonitor
             // Without a resolver no external DTDs or entities are fetched while the configuration
             // is loaded.
             xmlDoc.XmlResolver = null;
-            StreamReader xmlTextReader = new StreamReader(this.xmlFile);
-            xmlDoc.Load(xmlTextReader);
-            xmlTextReader.Close();
+            using (StreamReader xmlTextReader = new StreamReader(this.xmlFile))
+            {
+                xmlDoc.Load(xmlTextReader);
+            }
 
             // The document element, so an XML declaration or a leading comment is passed over.
             mainNode = xmlDoc.DocumentElement;

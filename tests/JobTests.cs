@@ -164,6 +164,10 @@ public class JobTests
 
             w.SoftKey("Tab +");
             Assert.True(w.Grid.CurrentCell.HasCurrentCellAt(2, 1));
+
+            w.Tabs.SelectedIndex = -1;
+            w.SoftKey("Tab +");
+            Assert.Equal(0, w.Tabs.SelectedIndex);
         }
     }
 
