@@ -155,7 +155,7 @@ namespace BelneVel.KRCListMonitor
 		// Search characters are collected only when not editing.
 		if (!this.isEditActive)
 		{
-			if (IsCharacterOrDigit((int)e.KeyCode))
+			if (IsCharacterOrDigit(e.KeyCode))
 			{
 				SetNextDigit(e.KeyCode);
 				SetTheTimer();
@@ -163,7 +163,7 @@ namespace BelneVel.KRCListMonitor
 			}	
 			
 			// Scroll right
-			if((e.KeyData==(Keys.LButton|Keys.RButton|Keys.MButton|Keys.Space|Keys.Shift)))
+			if((e.KeyData==(Keys.Right|Keys.Shift)))
 			{
 				// Necessary to by pass the bug/feature in the grid control where
 				//    all columns disappear if beyond the last one. eg scroll left
@@ -174,7 +174,7 @@ namespace BelneVel.KRCListMonitor
 			}
 			
 			// Scroll left
-			if((e.KeyData==(Keys.LButton|Keys.MButton|Keys.Space|Keys.Shift)))
+			if((e.KeyData==(Keys.Left|Keys.Shift)))
 			{
 				// Necessary to by pass the bug/feature in the grid control where
 				//    all columns disappear if beyond the last one. eg scroll left
@@ -226,11 +226,11 @@ namespace BelneVel.KRCListMonitor
             return true;
         }
 
-        private bool IsCharacterOrDigit(int keyValue)
+        private bool IsCharacterOrDigit(Keys keyValue)
         {
-            if (keyValue >= 48 && keyValue <= 57) return true;  // digits on main keyboard
-            if (keyValue >= 96 && keyValue <= 105) return true;   // digits on keypad
-            if (keyValue >= 65 && keyValue <= 90) return true;   // letters
+            if (keyValue >= Keys.D0 && keyValue <= Keys.D9) return true;  // digits on main keyboard
+            if (keyValue >= Keys.NumPad0 && keyValue <= Keys.NumPad9) return true;   // digits on keypad
+            if (keyValue >= Keys.A && keyValue <= Keys.Z) return true;   // letters
             return false;
         }
 }
