@@ -120,7 +120,7 @@ namespace BelneVel.KRCListMonitor
             }
             catch { this.tabName = string.Empty; }
 
-            //lock edit attribute
+            //simulate attribute
             try
             {
                 string isV = tabNode.Attributes["Simulate"].Value.ToUpper();
@@ -450,13 +450,12 @@ namespace BelneVel.KRCListMonitor
 
                 if (value.Split(' ')[0] == str)
                 {
-                    int textbegin;
-                    int textlen;
+                    int currentCol;
+                    int row;
 
-                    // The out parameters get the current row and column in that order, so MoveTo
-                    // keeps the row and changes only the column.
-                    this.Grid.CurrentCell.GetCurrentCell(out textlen, out textbegin);
-                    this.Grid.CurrentCell.MoveTo(textlen, col);
+                    // MoveTo keeps the current row and changes only the column.
+                    this.Grid.CurrentCell.GetCurrentCell(out row, out currentCol);
+                    this.Grid.CurrentCell.MoveTo(row, col);
 
                     this.Grid.OnKeyEnterPressed();
 
