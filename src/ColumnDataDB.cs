@@ -116,7 +116,7 @@ namespace BelneVel.KRCListMonitor
       // Until StartDataRefresh has allocated the cache, every row reads as empty text.
       if (values == null) return string.Empty;
 
-      if (values == null || values[gridRow - 1] == null)
+      if (values[gridRow - 1] == null)
       {
         string name = key.Replace("#", (gridRow + lowerBound - 1).ToString(CultureInfo.InvariantCulture));
         string txtInhalt = krcModel.UserText.GetConfigString(module, name);

@@ -203,9 +203,9 @@ namespace BelneVel.KRCListMonitor
                 return true;
             }
 
-            int col = CurrentCell.ColIndex;
+            int col;
             int row;
-            // Overwrites col with the current cell column. Grid column n maps to Columns[n - 1].
+            // Grid column n maps to Columns[n - 1].
             CurrentCell.GetCurrentCell(out row, out col);
 
             // check if is editable (value is set when reading DLF-File)

@@ -210,14 +210,14 @@ namespace BelneVel.KRCListMonitor
         private void InitializeSoftKeyBarMap()
         {
             SetCommandMap(new CommandItem[] {
-                new CommandItem((short)10, new CommandItem.CommandDelegate( OnSKTab )),
-                new CommandItem((short)11, new CommandItem.CommandDelegate( OnSimOnOff )),
-                new CommandItem((short)12, new CommandItem.CommandDelegate( OnSK2 )),
-                new CommandItem((short)13, new CommandItem.CommandDelegate( OnSK3 )),
-                new CommandItem((short)14, new CommandItem.CommandDelegate( OnSK4 )),
-                new CommandItem((short)15, new CommandItem.CommandDelegate( OnSK5 )),
-                new CommandItem((short)20, new CommandItem.CommandDelegate( OnSKEditOK )),
-                new CommandItem((short)21, new CommandItem.CommandDelegate( OnSKEditCancel )) });
+                new CommandItem(10, new CommandItem.CommandDelegate( OnSKTab )),
+                new CommandItem(11, new CommandItem.CommandDelegate( OnSimOnOff )),
+                new CommandItem(12, new CommandItem.CommandDelegate( OnSK2 )),
+                new CommandItem(13, new CommandItem.CommandDelegate( OnSK3 )),
+                new CommandItem(14, new CommandItem.CommandDelegate( OnSK4 )),
+                new CommandItem(15, new CommandItem.CommandDelegate( OnSK5 )),
+                new CommandItem(20, new CommandItem.CommandDelegate( OnSKEditOK )),
+                new CommandItem(21, new CommandItem.CommandDelegate( OnSKEditCancel )) });
         }
 
         private void OnSKTab(object[] args)
