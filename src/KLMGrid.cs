@@ -540,15 +540,14 @@ namespace BelneVel.KRCListMonitor
 
 
 
-        protected override void OnDraw(Graphics g, Rectangle clientRectangle, int rowIndex, int colIndex, GridStyleInfo iStyle)
+        protected override void OnDraw(Graphics g, Rectangle clientRectangle, int rowIndex, int colIndex, GridStyleInfo style)
         {
-			GridStyleInfo gsi = iStyle;
 			// Builds the same key as AddToggleValues. The stored value is replaced by its alias on
 			// the style before drawing.
-			string key = colIndex.ToString() + gsi.CellValue.ToString().ToUpper();
+			string key = colIndex.ToString() + style.CellValue.ToString().ToUpper();
 			string alias = (string)((Grid)Grid).imageTable[key];
-			gsi.CellValue = alias;
-            		base.OnDraw(g, clientRectangle, rowIndex, colIndex, gsi);
+			style.CellValue = alias;
+            		base.OnDraw(g, clientRectangle, rowIndex, colIndex, style);
     }
         // get and set the height of the rows
         private float GetCellTextHeight(int row, int col)

@@ -153,9 +153,9 @@ namespace BelneVel.KRCListMonitor
             // Without a resolver no external DTDs or entities are fetched while the configuration
             // is loaded.
             xmlDoc.XmlResolver = null;
-            using (StreamReader xmlTextReader = new StreamReader(this.xmlFile))
+            using (StreamReader streamReader = new StreamReader(this.xmlFile))
             {
-                xmlDoc.Load(xmlTextReader);
+                xmlDoc.Load(streamReader);
             }
 
             // The document element, so an XML declaration or a leading comment is passed over.
