@@ -12,9 +12,9 @@ using BelneVel.KRCRobotInterface;
 using Xunit;
 
 /// <summary>
-/// One test for each job of the list monitor, driven as a user does in the start program.
+/// One test for each task of the list monitor, driven as a user does in the start program.
 /// </summary>
-public class JobTests
+public class MonitorTests
 {
     internal const string TwoTabs =
         "<Tab Name='One' LowerBound='1' UpperBound='$NUM_AX'>" +

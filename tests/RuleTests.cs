@@ -5,7 +5,7 @@ using BelneVel.KRCRobotInterface;
 using Xunit;
 
 /// <summary>
-/// The rules, branches and error paths that the jobs rest on.
+/// The rules, branches and error paths that the monitor's tasks rest on.
 /// </summary>
 public class RuleTests
 {
@@ -77,8 +77,8 @@ public class RuleTests
     [Fact]
     public void EachFileKeepsTheLastCellOfEachTab()
     {
-        using (MonitorWindow a = new MonitorWindow(JobTests.TwoTabs, JobTests.Variables))
-        using (MonitorWindow b = new MonitorWindow(JobTests.TwoTabs, JobTests.Variables))
+        using (MonitorWindow a = new MonitorWindow(MonitorTests.TwoTabs, MonitorTests.Variables))
+        using (MonitorWindow b = new MonitorWindow(MonitorTests.TwoTabs, MonitorTests.Variables))
         {
             a.Open(a.ConfigFile, "Two");
             a.MoveTo(3, 1);
@@ -138,8 +138,8 @@ public class RuleTests
     [Fact]
     public void CommentsBetweenTabsMakeNoPages()
     {
-        string tabs = "<!-- axes -->" + JobTests.TwoTabs.Replace("<Tab Name='Two'", "<!-- outputs --><Tab Name='Two'");
-        using (MonitorWindow w = new MonitorWindow(tabs, JobTests.Variables).Open())
+        string tabs = "<!-- axes -->" + MonitorTests.TwoTabs.Replace("<Tab Name='Two'", "<!-- outputs --><Tab Name='Two'");
+        using (MonitorWindow w = new MonitorWindow(tabs, MonitorTests.Variables).Open())
         {
             Assert.Equal(2, w.Tabs.TabCount);
             w.SoftKey("Tab +");
